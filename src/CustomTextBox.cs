@@ -139,14 +139,14 @@ namespace Spicy.Windows.Forms
 
 		/// <summary>
 		/// Strips the currency mark and thousands separators on entry so only digits are edited,
-		/// e.g. "\1,234" becomes "1234".
+		/// e.g. "￥1,234" becomes "1234" in Japanese culture.
 		/// </summary>
 		protected override void OnEnter(EventArgs e)
 		{
 			if (this.CheckedKind == InputCheckedKind.Currency)
 			{
 				// 通貨表記を消す
-				int idx = this.Text.IndexOf(@"\");
+				int idx = this.Text.IndexOf(System.Globalization.NumberFormatInfo.CurrentInfo.CurrencySymbol);
 				if (idx >= 0)
 				{
 					this.Text = this.Text.Remove(idx, 1).Replace(@",", string.Empty);
@@ -370,7 +370,7 @@ namespace Spicy.Windows.Forms
 				if (this.CheckedKind == InputCheckedKind.Currency && this.Text.Length != 0)
 				{
 					// 通貨から数値への変換
-					int idx = this.Text.IndexOf(@"\");
+					int idx = this.Text.IndexOf(System.Globalization.NumberFormatInfo.CurrentInfo.CurrencySymbol);
 					string strMoney = string.Empty;
 					if (idx >= 0)
 					{
@@ -588,7 +588,7 @@ namespace Spicy.Windows.Forms
 				{ // 通貨表記
 					// Only the first currency mark is removed, so text with two marks fails the
 					// digit test.
-					int idx = this.Text.IndexOf(@"\");
+					int idx = this.Text.IndexOf(System.Globalization.NumberFormatInfo.CurrentInfo.CurrencySymbol);
 					string strMoney = string.Empty;
 					if (idx >= 0)
 					{
