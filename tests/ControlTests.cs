@@ -10,7 +10,7 @@ using Xunit;
 namespace Spicy.Windows.Forms.Tests
 {
 	/// <summary>Delivers window messages to the box as keystrokes and pastes reach it.</summary>
-	class MessageBox : CustomTextBox
+	class MessageTextBox : CustomTextBox
 	{
 		public int PastesReachingBase;
 
@@ -68,7 +68,7 @@ namespace Spicy.Windows.Forms.Tests
 		[InlineData(InputCheckedKind.Currency, false, "1a2b3", "123")]
 		public void KeyFilterKeepsOnlyAllowedCharacters(InputCheckedKind kind, bool allowMinus, string keys, string expected)
 		{
-			MessageBox box = new MessageBox { CheckedKind = kind, AllowMinus = allowMinus };
+			MessageTextBox box = new MessageTextBox { CheckedKind = kind, AllowMinus = allowMinus };
 			using (Show(box))
 			{
 				box.Type(keys);
@@ -81,7 +81,7 @@ namespace Spicy.Windows.Forms.Tests
 		[InlineData(true, 1)]
 		public void PasteReachesBaseOnlyWhenAllowed(bool canPaste, int expected)
 		{
-			MessageBox box = new MessageBox { CanPaste = canPaste };
+			MessageTextBox box = new MessageTextBox { CanPaste = canPaste };
 			using (Show(box))
 			{
 				box.Send(0x302, 0);
