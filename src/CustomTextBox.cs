@@ -126,12 +126,13 @@ namespace Spicy.Windows.Forms
 
 		protected override void OnLeave(EventArgs e)
 		{
-			// Convert.ToInt32 throws on text that is not a plain integer, e.g. pasted letters or a
-			// value above Int32.MaxValue, since paste bypasses the key filter.
-			if (this.CheckedKind == InputCheckedKind.Currency && this.Text.Length != 0)
+			// Text that is not an Int32, e.g. pasted letters or a value above Int32.MaxValue, is
+			// left as it is for validation to report.
+			int value;
+			if (this.CheckedKind == InputCheckedKind.Currency && Int32.TryParse(this.Text, out value))
 			{
 				// 通貨表記の場合は、最後に通貨の形式に変換する
-				this.Text = System.Convert.ToInt32(this.Text).ToString("C");
+				this.Text = value.ToString("C");
 			}
 
 			base.OnLeave(e);
@@ -599,7 +600,8 @@ namespace Spicy.Windows.Forms
 						strMoney = this.Text;
 					}
 					re = new Regex(@"^[0-9]+$");
-					if (!re.IsMatch(strMoney))
+					int value;
+					if (!re.IsMatch(strMoney) || !Int32.TryParse(strMoney, out value))
 					{
 						errorMessage = "通貨表記にしてください。";
 						break;

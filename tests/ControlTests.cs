@@ -172,6 +172,11 @@ namespace Spicy.Windows.Forms.Tests
 					Assert.Equal("1234", box.Text);
 					box.CurrencyValue = 5000;
 					Assert.Equal(5000.ToString("C"), box.Text);
+					box.Text = "10000000000";
+					other.Focus();
+					Application.DoEvents();
+					Assert.True(box.Focused);
+					Assert.Equal("10000000000", box.Text);
 				}
 			}
 			finally
